@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// Start and Update are empty, so this component has no behaviour.
+/// </summary>
+public class TestCompression : MonoBehaviour 
+{
+  void Start () {
+  }
+
+  void Update () {
+		
+	}
+}
