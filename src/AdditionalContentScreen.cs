@@ -4,6 +4,8 @@ using TMPro;
 
 public class AdditionalContentScreen : MonoBehaviour
 {
+    public enum AC_PAGES { CONTENT, TABLE1, TABLE2, TABLE3, TABLE4, TABLE5, TABLE6, TABLE7, TABLE8, TABLE9, TABLE10, ANNEX2, ANNEX3, FIGURE2, DATASET_DETAILS }
+
     [SerializeField] private ContentController _contentController = null;
     [SerializeField] private Button[] _pageButtons = null;
     

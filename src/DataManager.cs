@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 using System;
-using UnityEngine.SceneManagement;
 using SFB;
 using System.IO.Compression;
 using System;

@@ -6,7 +6,6 @@ using System.Linq;
 using SFB;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Experimental.Rendering;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 

@@ -3,9 +3,11 @@ using UnityEngine.UI;
 
 public class DecisionTreesScreen : MonoBehaviour
 {
+    public enum DT_PAGES { DT_INDEX, DT_ROOT, DT_1_1, DT_1_2, DT_1_3, DT_1_4, DT_1_5, DT_1_6, DT_1_7, DT_2, DT_2_1, DT_2_2, DT_2_3, DT_2_4, DT_2_5, DT_2_6, DT_3, DT_3_1, DT_3_2 }
+
     [SerializeField] private ContentController _contentController = null;
     [SerializeField] private Button[] _pageButtons = null;
-    [SerializeField] private UI.Extensions.AccordionElement[] _sideAccordionElements = null;
+    [SerializeField] private UnityEngine.UI.Extensions.AccordionElement[] _sideAccordionElements = null;
 
     private int _currentPage = 0;
     private UIAnimator _animator = null;

@@ -121,7 +121,7 @@ public class Module4Controller : ModuleController
 				string differenceColor = ColorUtility.ToHtmlStringRGB(difference > 0 ? _budgetPositiveColor : _budgetNegativeColor);
 
 
-				_reviewText.text = TextManager.GetText("MODULE4_REVIEW_TEXT", highlightStyle: _reviewText.GetComponent<CustomHighlight>()?.Style)
+				_reviewText.text = TextManager.GetText("MODULE4_REVIEW_TEXT", highlighter: _reviewText.GetComponent<CustomHighlight>()?.Style)
 					.Replace("#BUDGET#", budget.ToString("C"))
 					.Replace("#TOTAL#", totalSpent.ToString("C"))
 					.Replace("#DIFFERENCE#", $"<color=#{differenceColor}>" + FormatWithSign(difference) + "</color>");

@@ -8,6 +8,8 @@ using UnityEngine.Video;
 /// Onboarding video panel. Clip 0 is the intro, which is marked as shown when the panel is hidden.
 /// </summary>
 public class Onboarding : MonoBehaviour {
+    public enum ONBOARDING_VIDEOS { INTRO, STEP_1, STEP_2, STEP_3, STEP_4 }
+
     [SerializeField]
     private VideoPlayer _videoPlayer;
     [SerializeField]

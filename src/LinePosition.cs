@@ -1,0 +1,1 @@
+public enum LinePosition { Bottom, Left, Right, Top }

@@ -1,0 +1,18 @@
+// Stand-in for UnityEngine.UI.Extensions AccordionElement and UILineRenderer (Unity UI Extensions package): no animation, nothing drawn.
+namespace UnityEngine.UI.Extensions
+{
+    public class AccordionElement : Toggle
+    {
+    }
+
+    public class UILineRenderer : MaskableGraphic
+    {
+        [SerializeField] private Vector2[] _points = new Vector2[0];
+        [SerializeField] private bool _lineCaps;
+        [SerializeField] private float _lineThickness = 2;
+
+        public Vector2[] Points { get { return _points; } set { _points = value; } }
+        public bool LineCaps { get { return _lineCaps; } set { _lineCaps = value; } }
+        public float LineThickness { get { return _lineThickness; } set { _lineThickness = value; } }
+    }
+}
