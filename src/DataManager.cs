@@ -238,7 +238,7 @@ public class DataManager : Singleton<DataManager>
             if (!string.IsNullOrWhiteSpace(filePath))
             {
                 GenerateReport(filePath);
-                System.Diagnostics.Process.Start(filePath);
+                Application.OpenURL(filePath);
             }
         });
     }
@@ -250,7 +250,7 @@ public class DataManager : Singleton<DataManager>
         Directory.CreateDirectory(tempPath);
         if (!File.Exists(tempPath + fileName))
             File.Copy(Application.streamingAssetsPath + fileName, tempPath + fileName);
-        System.Diagnostics.Process.Start(tempPath + fileName);
+        Application.OpenURL(tempPath + fileName);
     }
 
     public void GenerateReport(string reportPath)

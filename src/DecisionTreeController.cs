@@ -679,6 +679,6 @@ public class DecisionTreeController : MonoBehaviour, IPointerDownHandler, IScrol
         _dtPanel.anchoredPosition = dtPosition;
         _contentPanel.localScale = new Vector3(contentScale, contentScale, 1f);
 
-        Process.Start(filePath);
+        Application.OpenURL(filePath);
     }
 }

@@ -21,7 +21,7 @@ public sealed class Session : IDisposable
         Home = home ?? Path.Combine(Path.GetTempPath(), "espt-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Path.Combine(Home, "Documents"));
         Environment.SetEnvironmentVariable("HOME", Home);
-        string bin = Path.Combine(Home, "bin");
+        string bin = Home + ".bin";
         Directory.CreateDirectory(bin);
         File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" >> \"$HOME/opened.txt\"\n");
         System.Diagnostics.Process.Start("chmod", "+x \"" + Path.Combine(bin, "xdg-open") + "\"").WaitForExit();
@@ -52,6 +52,29 @@ public sealed class Session : IDisposable
         Player.Out = output;
         Player.Run();
         return output.ToString();
+    }
+
+    /// <summary>Starts the program itself in this HOME, as a user does, and returns what it printed.</summary>
+    public string RunProgram(string arguments, params string[] lines)
+    {
+        var start = new System.Diagnostics.ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Example.exe") + "\" " + arguments)
+        {
+            UseShellExecute = false,
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true
+        };
+        start.EnvironmentVariables["HOME"] = Home;
+        using (var p = System.Diagnostics.Process.Start(start))
+        {
+            p.ErrorDataReceived += (sender, e) => { if (e.Data != null && (e.Data.StartsWith("Error:") || e.Data.Contains("Exception:"))) lock (Debug.Errors) Debug.Errors.Add(e.Data); };
+            p.BeginErrorReadLine();
+            p.StandardInput.Write(string.Join("\n", lines) + "\n");
+            p.StandardInput.Close();
+            string output = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            return output;
+        }
     }
 
     public string Opened => File.Exists(Path.Combine(Home, "opened.txt")) ? File.ReadAllText(Path.Combine(Home, "opened.txt")) : "";
