@@ -246,7 +246,7 @@ public class Module3Controller : ModuleController {
                         // Only children named "Row…" are filled or removed. Other children of the
                         // panel are left alone.
                         if (child.gameObject.name.StartsWith("Row")) {
-                            if (i2 <= samplingDesignTable.GetLength(0)) {
+                            if (i2 < samplingDesignTable.GetLength(0)) {
                                 // The last child of each row is not an input field, so it is
                                 // skipped.
                                 for (int j = 0; j < child.childCount - 1; j++) {

@@ -11,9 +11,17 @@ public static class TextManager
 
     private static Dictionary<string, Dictionary<string, string>> _languages = new Dictionary<string, Dictionary<string, string>>();
     private static Dictionary<(string, string), string> _cache = new Dictionary<(string, string), string>();
+    private static bool _playing;
 
     public static string GetText(string id, bool cacheText = true, string highlighter = null, bool debugMissing = true)
     {
+        if (_playing != Application.isPlaying)
+        {
+            _playing = Application.isPlaying;
+            _languages.Clear();
+            _cache.Clear();
+        }
+
         string text;
         if (cacheText && _cache.TryGetValue((id, highlighter), out text))
         {
@@ -25,16 +33,13 @@ public static class TextManager
         {
             string language = PreHelpers.GetLanguageCode();
             GetTexts(language).TryGetValue(id, out text);
-            if (string.IsNullOrEmpty(text))
+            if (string.IsNullOrEmpty(text) && UIManager.TextFallbackMode == 0)
             {
-                if (debugMissing)
-                {
-                    Debug.LogWarning("Missing text: " + id + " (" + language.ToUpper() + ")");
-                }
-                if (UIManager.TextFallbackMode == 0)
-                {
-                    GetTexts("en").TryGetValue(id, out text);
-                }
+                GetTexts("en").TryGetValue(id, out text);
+            }
+            if (string.IsNullOrEmpty(text) && debugMissing)
+            {
+                Debug.LogWarning("Missing text: " + id + " (" + language.ToUpper() + ")");
             }
         }
 

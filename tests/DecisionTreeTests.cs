@@ -1,4 +1,5 @@
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 public class DecisionTreeTests
@@ -37,6 +38,10 @@ public class DecisionTreeTests
             // Question, Yes and its outcome span 900x600 units, fitted at 815/640 (the frame height over the padded
             // height): 1146.1x764.1 pixels, whole-pixel edges, plus a 19-pixel white margin on each side.
             Assert.Equal(new[] { 1185, 803 }, new[] { BigEndian(bytes, 16), BigEndian(bytes, 20) });
+            var image = new Texture2D(2, 2);
+            image.LoadImage(bytes);
+            Assert.Equal(Color.white, image.GetPixel(5, 5));
+            Assert.Equal(Color.black, image.GetPixel(600, 400));
             Assert.Contains(png, s.Opened);
 
             shown = s.Run("click DECISIONTREES_2_3", "show");
