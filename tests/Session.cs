@@ -77,7 +77,18 @@ public sealed class Session : IDisposable
         }
     }
 
-    public string Opened => File.Exists(Path.Combine(Home, "opened.txt")) ? File.ReadAllText(Path.Combine(Home, "opened.txt")) : "";
+    /// <summary>What the stand-in xdg-open was started with, waiting a little for it to run.</summary>
+    public string Opened
+    {
+        get
+        {
+            string path = Path.Combine(Home, "opened.txt");
+            for (int i = 0; i < 50 && !File.Exists(path); i++)
+                System.Threading.Thread.Sleep(100);
+            System.Threading.Thread.Sleep(100);
+            return File.Exists(path) ? File.ReadAllText(path) : "";
+        }
+    }
 
     public string Data(string relative) => Path.Combine(Application.persistentDataPath, relative);
 
