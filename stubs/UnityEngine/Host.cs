@@ -18,6 +18,8 @@ namespace UnityEngine
         private static readonly List<Object> s_pendingDestroy = new List<Object>();
         private static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
         private static bool s_inEndOfFrame;
+        private static List<Behaviour> s_behaviours;
+        internal static bool s_dirty = true;
 
         public static bool QuitRequested { get; internal set; }
 
@@ -58,11 +60,11 @@ namespace UnityEngine
         {
             Time.Advance();
             RunPendingStarts();
-            foreach (Behaviour b in Behaviours())
+            foreach (Behaviour b in Behaviours("Update"))
                 if (b.isActiveAndEnabled && b._started)
                     Send(b, "Update");
             ResumeCoroutines(false);
-            foreach (Behaviour b in Behaviours())
+            foreach (Behaviour b in Behaviours("LateUpdate"))
                 if (b.isActiveAndEnabled && b._started)
                     Send(b, "LateUpdate");
             s_inEndOfFrame = true;
@@ -87,7 +89,11 @@ namespace UnityEngine
             }
         }
 
-        internal static void Register(GameObject go) => s_objects.Add(go);
+        internal static void Register(GameObject go)
+        {
+            s_objects.Add(go);
+            s_dirty = true;
+        }
 
         internal static int RootIndex(GameObject go) => Roots.ToList().IndexOf(go);
 
@@ -106,7 +112,15 @@ namespace UnityEngine
                 Walk(child, result);
         }
 
-        private static List<Behaviour> Behaviours() => Ordered().SelectMany(g => g._components).OfType<Behaviour>().ToList();
+        private static IEnumerable<Behaviour> Behaviours(string message)
+        {
+            if (s_dirty || s_behaviours == null)
+            {
+                s_behaviours = Ordered().SelectMany(g => g._components).OfType<Behaviour>().ToList();
+                s_dirty = false;
+            }
+            return s_behaviours.Where(b => FindMethod(b.GetType(), message) != null).ToList();
+        }
 
         internal static IEnumerable<Object> FindAll(Type type, bool includeInactive)
         {
@@ -124,7 +138,8 @@ namespace UnityEngine
 
         internal static MethodInfo FindMethod(Type type, string name, int parameterCount = 0)
         {
-            if (s_methods.TryGetValue((type, name + "/" + parameterCount), out MethodInfo found))
+            string key = parameterCount == 0 ? name : name + "/" + parameterCount;
+            if (s_methods.TryGetValue((type, key), out MethodInfo found))
                 return found;
             for (Type t = type; t != null && t != typeof(Component) && t != typeof(object); t = t.BaseType)
             {
@@ -133,7 +148,7 @@ namespace UnityEngine
                 if (found != null)
                     break;
             }
-            s_methods[(type, name + "/" + parameterCount)] = found;
+            s_methods[(type, key)] = found;
             return found;
         }
 
@@ -203,6 +218,7 @@ namespace UnityEngine
 
         internal static void ComponentAdded(Component c)
         {
+            s_dirty = true;
             if (Application.isPlaying && c is Behaviour b && c.gameObject.activeInHierarchy)
             {
                 b._awoken = true;
@@ -242,6 +258,7 @@ namespace UnityEngine
 
         internal static void DestroyNow(Object obj)
         {
+            s_dirty = true;
             if (obj == null)
                 return;
             if (obj is GameObject go)

@@ -27,6 +27,7 @@ namespace UnityEngine
         {
             if (_parent == null)
                 return;
+            Host.s_dirty = true;
             _parent._children.Remove(this);
             _parent._children.Insert(Mathf.Clamp(index, 0, _parent._children.Count), this);
         }
@@ -42,6 +43,7 @@ namespace UnityEngine
                 return;
             Vector3 world = position;
             bool was = gameObject.activeInHierarchy;
+            Host.s_dirty = true;
             _parent?._children.Remove(this);
             _parent = newParent;
             newParent?._children.Add(this);
