@@ -234,10 +234,9 @@ public class Module3Controller : ModuleController {
                     // The stored table's width gives the column state. Five columns mean the extra
                     // column was on when it was saved.
                     bool extraColumnEnabled = samplingDesignTable.GetLength(1) > 4;
-                    // Adds rows by copying the row template until the table can be filled. The "-
-                    // (childCount - 1)" term counts one child that is not a data row.
+                    // Adds rows by copying the row template until the table can be filled.
                     if (_reviewTablePanel.childCount < samplingDesignTable.GetLength(0)) {
-                        for (int i2 = 0; i2 < samplingDesignTable.GetLength(0) - (_reviewTablePanel.childCount - 1); i2++) {
+                        for (int i2 = _reviewTablePanel.childCount; i2 < samplingDesignTable.GetLength(0); i2++) {
                             GameObject.Instantiate(_reviewTableRow1, _reviewTablePanel).transform.SetAsLastSibling();
                         }
                     }
@@ -461,8 +460,8 @@ public class Module3Controller : ModuleController {
                 _samplingDesignExtraColumnEnabled = table.GetLength(1) > 4;
                 // Extra rows are copied from the template. The add-row button panel is then moved
                 // back to the end so it stays below the last row.
-                if (_samplingDesignTablePanel.childCount < table.GetLength(0)) {
-                    for (int i = 0; i < table.GetLength(0) - (_samplingDesignTablePanel.childCount - 1); i++) {
+                if (_samplingDesignTablePanel.childCount <= table.GetLength(0)) {
+                    for (int i = _samplingDesignTablePanel.childCount - 1; i < table.GetLength(0); i++) {
                         GameObject.Instantiate(_samplingDesignRow1, _samplingDesignTablePanel).transform.SetAsLastSibling();
                     }
                     _samplingDesignAddRowButtonPanel.SetAsLastSibling();

@@ -419,7 +419,7 @@ public class Module4Controller : ModuleController
 		{
 			if (j <= lines.Count)
 			{
-				_budgetNewRowMenuPanel.GetChild(j).GetComponentInChildren<TextMeshProUGUI>().text = lines[j - 1];
+				_budgetNewRowMenuPanel.GetChild(j).GetComponentInChildren<TextMeshProUGUI>(true).text = lines[j - 1];
 			}
 			// Delete empty remaining buttons
 			else

@@ -47,7 +47,8 @@ public class Module3Tests
     {
         using (var s = new Session())
         {
-            string shown = s.Run(Plan.ToModule3.Concat(new[] { "click MODULE3_INDEX/Design", Plan.Page("MODULE3_DESIGN_SAMPLINGDESIGN"), "show" }).ToArray());
+            string shown = s.Run(Plan.ToModule3.Concat(new[] { "click MODULE3_INDEX/Methods", "click " + Index,
+                "click MODULE3_INDEX/Techniques", "click " + Index, "click MODULE3_INDEX/Design", Plan.Page("MODULE3_DESIGN_SAMPLINGDESIGN"), "show" }).ToArray());
             Assert.Contains("Table/Row0/Cell1 [Site]", shown);
             Assert.Contains("Table/Row1/Remove (disabled)", shown);
             Assert.DoesNotContain("Cell5", shown);
@@ -55,7 +56,7 @@ public class Module3Tests
             Assert.Equal(3, shown.Split('\n').Count(l => l.Contains("/Cell5 [")));
             Assert.Contains("Row1(Clone)/Remove (button)", shown);
             Assert.Contains("ExtraColumn/Label: -", shown);
-            shown = s.Run(Plan.Page("MODULE3_REVIEW"), "show");
+            shown = s.Run("click " + Index, "click Module3/Next", "show");
             Assert.Contains("DesignPanel/Table/Row0/Cell5 [Season]", shown);
             Assert.Equal(3, shown.Split('\n').Count(l => l.Contains("DesignPanel/Table/Row") && l.Contains("/Cell1 [")));
             shown = s.Run(Plan.Page("MODULE3_DESIGN_SAMPLINGDESIGN"), "click Row1(Clone)/Remove", "click ExtraColumn", Plan.Page("MODULE3_REVIEW"), "show");
