@@ -96,6 +96,8 @@ public sealed class Session : IDisposable
     {
         string errors = string.Join("\n", Debug.Errors);
         Host.Reset();
+        Directory.Delete(Home, true);
+        Directory.Delete(Home + ".bin", true);
         Assert.True(errors.Length == 0, "logged errors:\n" + errors);
     }
 }

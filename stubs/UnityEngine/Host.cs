@@ -415,8 +415,11 @@ namespace UnityEngine
             foreach (var (from, to) in pending)
                 CopyFields(from, to, map);
             copy.name = source.name + "(Clone)";
+            bool active = copy._activeSelf;
+            copy._activeSelf = false;
             copy.transform.SetParent(parent, false);
-            if (parent == null && copy.activeInHierarchy)
+            copy._activeSelf = active;
+            if (copy.activeInHierarchy)
                 Activate(copy);
             return (Object)map[original];
         }
