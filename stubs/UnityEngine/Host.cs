@@ -18,12 +18,12 @@ namespace UnityEngine
         private static readonly List<Object> s_pendingDestroy = new List<Object>();
         private static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
         private static bool s_inEndOfFrame;
-        private static List<Behaviour> s_behaviours;
+        private static readonly Dictionary<string, List<Behaviour>> s_behaviours = new Dictionary<string, List<Behaviour>>();
         internal static bool s_dirty = true;
 
         public static bool QuitRequested { get; internal set; }
 
-        public static IReadOnlyList<GameObject> Roots => s_objects.Where(o => o.transform.parent == null).ToList();
+        public static List<GameObject> Roots => s_objects.Where(o => o.transform.parent == null).ToList();
 
         public static void Reset()
         {
@@ -95,7 +95,7 @@ namespace UnityEngine
             s_dirty = true;
         }
 
-        internal static int RootIndex(GameObject go) => Roots.ToList().IndexOf(go);
+        internal static int RootIndex(GameObject go) => Roots.IndexOf(go);
 
         internal static IEnumerable<GameObject> Ordered()
         {
@@ -112,14 +112,16 @@ namespace UnityEngine
                 Walk(child, result);
         }
 
-        private static IEnumerable<Behaviour> Behaviours(string message)
+        private static List<Behaviour> Behaviours(string message)
         {
-            if (s_dirty || s_behaviours == null)
+            if (s_dirty)
             {
-                s_behaviours = Ordered().SelectMany(g => g._components).OfType<Behaviour>().ToList();
+                s_behaviours.Clear();
                 s_dirty = false;
             }
-            return s_behaviours.Where(b => FindMethod(b.GetType(), message) != null).ToList();
+            if (!s_behaviours.TryGetValue(message, out List<Behaviour> found))
+                s_behaviours[message] = found = Ordered().SelectMany(g => g._components).OfType<Behaviour>().Where(b => FindMethod(b.GetType(), message) != null).ToList();
+            return found;
         }
 
         internal static IEnumerable<Object> FindAll(Type type, bool includeInactive)

@@ -188,18 +188,10 @@ namespace UnityEngine
 
         private static string PathOf(Transform t) => t.parent == null ? t.gameObject.name : PathOf(t.parent) + "/" + t.gameObject.name;
 
-        private static IEnumerable<GameObject> Walk(Transform t)
-        {
-            yield return t.gameObject;
-            for (int i = 0; i < t.childCount; i++)
-                foreach (GameObject go in Walk(t.GetChild(i)))
-                    yield return go;
-        }
-
         private static GameObject Find(string name, bool visibleOnly)
         {
             GameObject hidden = null;
-            foreach (GameObject go in Host.Roots.ToArray().SelectMany(r => Walk(r.transform)))
+            foreach (GameObject go in Host.Ordered())
             {
                 string path = PathOf(go.transform);
                 if (path != name && !path.EndsWith("/" + name))
