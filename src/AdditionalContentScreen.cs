@@ -80,7 +80,7 @@ public class AdditionalContentScreen : MonoBehaviour
                 continue;
 
             _pageButtons[i].interactable = true;
-            var tmpro = _pageButtons[i].GetComponentInChildren<TextMeshProUGUI>();
+            var tmpro = _pageButtons[i].GetComponentInChildren<TextMeshProUGUI>(true);
 
             if (_pageButtons[i].interactable)
             {

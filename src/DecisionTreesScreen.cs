@@ -72,7 +72,7 @@ public class DecisionTreesScreen : MonoBehaviour
             {
                 _pageButtons[i].interactable = true;
 
-                TMPro.TextMeshProUGUI _text = _pageButtons[i].GetComponentInChildren<TMPro.TextMeshProUGUI>();
+                TMPro.TextMeshProUGUI _text = _pageButtons[i].GetComponentInChildren<TMPro.TextMeshProUGUI>(true);
 
                 if (_pageButtons[i].interactable )
                 {

@@ -113,4 +113,19 @@ public class DecisionTreeTests
             Assert.DoesNotContain("Outcome", shown);
         }
     }
+
+    [Fact]
+    public void BothScreensOpenAgainAfterCloseWithTheTreeKept()
+    {
+        using (Session s = OpenTree())
+        {
+            string shown = s.Run("click Yes", "click DecisionTrees/Close", "click Header/DecisionTrees", "click DT_INDEX/Body DECISIONTREES_1_1", "show");
+            Assert.Contains(Tree + "OutcomeYes/Text", shown);
+            Assert.Contains("Tools/Undo (button)", shown);
+            Assert.Contains("font style: Bold, Underline", s.Run("inspect Group1/Pages/DECISIONTREES_1_1/Label"));
+            shown = s.Run("click DecisionTrees/Close", "click Header/AdditionalContent", "click AdditionalContent/Close", "click Header/AdditionalContent", "show");
+            Assert.Contains("AdditionalContent/Pages/CONTENT/Title", shown);
+            Assert.Contains("DecisionTrees/Pages/DT_INDEX/Title", s.Run("click CONTENT/Body DECISIONTREES", "show"));
+        }
+    }
 }
