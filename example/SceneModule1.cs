@@ -18,7 +18,7 @@ public static partial class Scene
         Set(module, "_objectivesToggles", toggles);
         Loc(page[3], "Body", "MODULE1_FORMULATEOBJECTIVES_TEXT");
         Set(module, "_objectivesInput", Input(page[3], "ObjectivesInput", module, "OnObjectivesTextChanged", "OnObjectivesEndEdit"));
-        Set(module, "_reviewText", Text(page[4], "Review", ""));
+        Set(module, "_reviewText", Styled(page[4], "Review"));
         GameObject panel = Go("ObjectivesTextPanel", page[4]);
         Set(module, "_reviewObjectivesTextPanel", panel);
         Set(module, "_reviewObjectivesText", Text(panel.transform, "Text", ""));

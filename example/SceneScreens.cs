@@ -46,7 +46,7 @@ public static partial class Scene
             GameObject acc = Go("Group" + (a + 1), side);
             accordions[a] = Add<AccordionElement>(acc);
             Loc(acc.transform, "Title", "DECISIONTREES_" + (a + 1) + "_TITLE");
-            Add<AccordionChildContent>(Go("Pages", acc.transform));
+            Set(accordions[a], "_content", Add<AccordionChildContent>(Go("Pages", acc.transform)).transform);
         }
         string[] pages = Enum.GetNames(typeof(DecisionTreesScreen.DT_PAGES));
         var buttons = new Button[pages.Length];

@@ -1,8 +1,13 @@
-// Stand-in for UnityEngine.UI.Extensions AccordionElement and UILineRenderer (Unity UI Extensions package): no animation, nothing drawn.
+// Stand-in for UnityEngine.UI.Extensions AccordionElement and UILineRenderer (Unity UI Extensions package): no animation, nothing drawn;
+// an element that is off folds at once to its header.
 namespace UnityEngine.UI.Extensions
 {
     public class AccordionElement : Toggle
     {
+        // The part below the header, which the element's mask clips while it is off.
+        [SerializeField] private Transform _content;
+
+        public bool Folds(Transform child) => !isOn && child == _content;
     }
 
     public class UILineRenderer : MaskableGraphic

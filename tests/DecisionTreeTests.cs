@@ -26,6 +26,7 @@ public class DecisionTreeTests
             Assert.Contains(Tree + "AnswerNo/No (button)", shown);
             Assert.DoesNotContain("Outcome", shown);
             Assert.Contains("Side/Group1 [x]", shown);
+            Assert.DoesNotContain("Group2/Pages", shown);
             shown = s.Run("click Yes", "show");
             Assert.Contains(Tree + "OutcomeYes/Text: Use a targeted survey.", shown);
             Assert.DoesNotContain("AnswerNo", shown);
@@ -44,7 +45,7 @@ public class DecisionTreeTests
             Assert.Equal(Color.black, image.GetPixel(600, 400));
             Assert.Contains(png, s.Opened);
 
-            shown = s.Run("click DECISIONTREES_2_3", "show");
+            shown = s.Run("click Group2", "click DECISIONTREES_2_3", "show");
             Assert.Contains("Side/Group1 [ ]", shown);
             Assert.Contains("Side/Group2 [x]", shown);
         }
@@ -105,7 +106,7 @@ public class DecisionTreeTests
         {
             s.Run("click Yes", "key ctrl+s", Path.Combine(s.Home, "Documents", "plan.espt"));
             s.Start();
-            string shown = s.Run("click RecentFile(Clone)", "click Header/DecisionTrees", "click DECISIONTREES_1_1", "show");
+            string shown = s.Run("click RecentFile(Clone)", "click Header/DecisionTrees", "click DT_INDEX/Body DECISIONTREES_1_1", "show");
             Assert.Contains(Tree + "OutcomeYes/Text", shown);
             Assert.DoesNotContain("AnswerNo", shown);
             shown = s.Run("click DECISIONTREES_1_2", "show");

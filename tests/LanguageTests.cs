@@ -14,7 +14,7 @@ public class LanguageTests
     {
         using (var s = new Session())
         {
-            string shown = s.Run("click Onboarding/Go", "click Header/Language", "click GenericDialog/Panel/Button2", "show");
+            string shown = s.Run("click Onboarding/Go", "click Header/Language", "click GenericDialog/Panel/Button2", "click Modules", "show");
             Assert.Contains("Header/Language/Label: Idioma", shown);
             Assert.Contains("ModulesNavigation/Module1/Title: Módulo 1: Pergunta e objetivos", shown);
             Assert.Contains("Module1/Next/Label: Pergunta", shown);

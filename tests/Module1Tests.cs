@@ -16,7 +16,7 @@ public class Module1Tests
             s.Run("type QuestionInput Where are the vectors?", "click Module1/Next", "click Objective2", "click Objective5", "click Module1/Next",
                 "type ObjectivesInput Find them fast.", "click Module1/Next");
             shown = s.Run("show");
-            Assert.Contains("MODULE1_REVIEW/Review: <b>Question</b>\\nWhere are the vectors?\\n\\n<b>Objectives</b>\\n•<indent=1em>Detect presence</indent>\\n•<indent=1em>Measure intervention impact</indent>", shown);
+            Assert.Contains("MODULE1_REVIEW/Review: <style=\"Highlight\">Question</style>\\nWhere are the vectors?\\n\\n<style=\"Highlight\">Objectives</style>\\n•<indent=1em>Detect presence</indent>\\n•<indent=1em>Measure intervention impact</indent>", shown);
             Assert.Contains("MODULE1_REVIEW/ObjectivesTextPanel/Text: Find them fast.", shown);
             Assert.Contains("MODULE1_REVIEW/Review2: Continue to module 2", shown);
             shown = s.Run("click Module1/Next", "show");

@@ -47,9 +47,11 @@ public class NavigationTests
     {
         using (var s = new Session())
         {
-            s.Run("click Onboarding/Go");
+            string shown = s.Run("click Onboarding/Go", "show");
+            Assert.DoesNotContain("ModulesNavigation", shown);
+            Assert.DoesNotContain("Module2Accordion/Pages", shown);
             Assert.Contains("ModulesNavigation/Module2 (disabled)", s.Run("click Modules", "show"));
-            string shown = s.Run("inspect Module2Accordion/Title", "inspect SidePanel/Module2Accordion/Module2");
+            shown = s.Run("inspect Module2Accordion/Title", "inspect SidePanel/Module2Accordion/Module2");
             Assert.Contains("font style: Bold, Italic", shown);
             Assert.Contains("interactable: False", shown);
             Assert.Contains("font style: Bold, Underline", s.Run("inspect Module1Accordion/Pages/MODULE1_OBJECTIVES/Label"));
@@ -62,6 +64,7 @@ public class NavigationTests
             Assert.Contains("ModulesNavigation/Module3 (disabled)", shown);
             shown = s.Run("click ModulesNavigation/Module1", "show");
             Assert.Contains("Module1/Pages/MODULE1_REVIEW/Title", shown);
+            Assert.DoesNotContain("ModulesNavigation", shown);
             Assert.Contains("isOn: True", s.Run("inspect Module1Accordion"));
             Assert.Contains("Module2/Pages/MODULE2_OBJECTIVES/Title", s.Run("click SidePanel/Module2Accordion/Module2", "show"));
         }

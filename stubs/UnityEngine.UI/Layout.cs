@@ -87,13 +87,15 @@ namespace UnityEngine.UI
 
     public static class UIHost
     {
-        // Active in the hierarchy and under no enabled CanvasGroup at alpha 0.
+        // Active in the hierarchy, under no enabled CanvasGroup at alpha 0 and in no folded accordion element.
         public static bool IsVisible(GameObject go)
         {
             if (go == null || !go.activeInHierarchy)
                 return false;
             for (Transform t = go.transform; t != null; t = t.parent)
             {
+                if (Folded(t))
+                    return false;
                 foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
                 {
                     if (group.enabled && group.alpha <= 0)
@@ -102,5 +104,7 @@ namespace UnityEngine.UI
             }
             return true;
         }
+
+        public static bool Folded(Transform t) => t.parent != null && t.parent.GetComponent<Extensions.AccordionElement>()?.Folds(t) == true;
     }
 }

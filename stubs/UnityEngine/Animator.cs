@@ -1,11 +1,36 @@
-// Stand-in for UnityEngine.Animator: no animation; it keeps the parameters it is given.
+// Stand-in for UnityEngine.Animator and its controller asset: it keeps the parameters it is given, and a trigger
+// that leads to one of the controller's states is taken at the next frame, showing or hiding the object at once.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    // The controller in its plainest form: for each trigger, the alpha of the state it enters.
+    public class RuntimeAnimatorController : Object
+    {
+        public readonly Dictionary<string, float> States = new Dictionary<string, float>();
+    }
+
     public class Animator : Behaviour
     {
+        [SerializeField] private RuntimeAnimatorController _runtimeAnimatorController;
         private readonly Dictionary<int, object> _parameters = new Dictionary<int, object>();
+
+        public RuntimeAnimatorController runtimeAnimatorController { get { return _runtimeAnimatorController; } set { _runtimeAnimatorController = value; } }
+
+        private void Update()
+        {
+            if (_runtimeAnimatorController == null)
+                return;
+            foreach (KeyValuePair<string, float> state in _runtimeAnimatorController.States)
+            {
+                if (!GetTrigger(state.Key))
+                    continue;
+                ResetTrigger(state.Key);
+                CanvasGroup group = GetComponent<CanvasGroup>();
+                group.alpha = state.Value;
+                group.interactable = group.blocksRaycasts = state.Value > 0f;
+            }
+        }
 
         public static int StringToHash(string name)
         {
