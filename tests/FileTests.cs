@@ -19,9 +19,10 @@ public class FileTests
             Assert.Contains("Header/FileName: " + plan + ".espt", s.Run("show"));
             string shown = s.Run("click Menu", "click MenuPanel/Panel/New", "show");
             Assert.Contains("QuestionInput []", s.Run("click Module1/Next", "show"));
+            s.Run("type QuestionInput Other?", "key ctrl+s", Plan(s, "plan2"));
             shown = s.Run("click Menu", "click MenuPanel/Panel/Open", "show");
             Assert.Contains("RecentFile(Clone)/Name: plan1.espt", shown);
-            shown = s.Run("click RecentFile(Clone)", "click GenericDialog/Panel/Button2", "show");
+            shown = s.Run("click RecentFile(Clone)#2", "show");
             Assert.Contains("Objective2 [x]", shown);
             Assert.Contains("Objective5 [x]", shown);
             Assert.Contains("QuestionInput [Where?]", s.Run("click Module1/Back", "show"));

@@ -24,8 +24,11 @@ public class Module4Tests
             Assert.Contains("BudgetRow(Clone)/Total [€37.50]", shown);
             Assert.Contains("MODULE4_BUDGET/Difference: +€62.50", shown);
             Assert.Contains("RGBA(0.000, 1.000, 0.000, 1.000)", s.Run("inspect MODULE4_BUDGET/Difference"));
-            shown = s.Run("click AddLine", "click LineMenu/Item(Clone)", "click BudgetRow(Clone)/Remove", "type BudgetRow(Clone)/Total 150", "show");
+            shown = s.Run("click AddLine", "click LineMenu/Item(Clone)#3", "click AddLine", "click LineMenu/Item(Clone)", "type BudgetRow(Clone)/Total#2 150",
+                "click BudgetRow(Clone)/Remove#3", "click BudgetRow(Clone)/Remove", "show");
             Assert.DoesNotContain("Staff", shown);
+            Assert.DoesNotContain("Travel", shown);
+            Assert.Contains("BudgetRow(Clone)/Line [Consumables]", shown);
             Assert.Contains("BudgetRow(Clone)/Price [€150.00]", shown);
             Assert.Contains("MODULE4_BUDGET/Total: €150.00", shown);
             Assert.Contains("MODULE4_BUDGET/Difference: (€50.00)", shown);

@@ -77,9 +77,8 @@ public class ScreensTests
             string shown = s.Run("point CONTENT/Body AC_TABLE3", "show");
             Assert.Contains("cursor: pointer", shown);
             Assert.DoesNotContain("tooltip:", shown);
-            TextMeshProUGUI body = Object.FindObjectsOfType<TextMeshProUGUI>().First(t => t.name == "Body" && t.transform.parent.name == "CONTENT");
-            TMP_LinkInfo link = body.textInfo.linkInfo.First(l => l.GetLinkID() == "AC_TABLE3");
-            Assert.Equal((Color32)Scene.Accent, body.textInfo.meshInfo[0].colors32[body.textInfo.characterInfo[link.linkTextfirstCharacterIndex].vertexIndex]);
+            Assert.Contains("link AC_TABLE3: RGBA(0.102, 0.451, 0.298, 1.000)", s.Run("inspect CONTENT/Body"));
+            Assert.Contains("link AC_TABLE3: RGBA(1.000, 1.000, 1.000, 1.000)", s.Run("point CONTENT/Title", "inspect CONTENT/Body"));
 
             s.Run("click CONTENT/Body https://example.org/surveys", "click CONTENT/Body ESPT_PDF", "wait 1");
             Assert.Contains("https://example.org/surveys", s.Opened);

@@ -75,7 +75,7 @@ namespace UnityEngine
                     }
                     break;
                 case "quit":
-                    Application.Quit();
+                    Host.Invoke(Application.Quit);
                     break;
                 default:
                     Out.WriteLine(Usage);
@@ -167,7 +167,16 @@ namespace UnityEngine
             Text text = go.GetComponent<Text>();
             TMP_InputField input = go.GetComponent<TMP_InputField>();
             if (tmp != null)
+            {
                 Out.WriteLine("  text: " + Escape(tmp.text) + "\n  font style: " + tmp.fontStyle);
+                TMP_TextInfo info = tmp.textInfo;
+                for (int i = 0; i < info.linkCount; i++)
+                {
+                    TMP_LinkInfo link = info.linkInfo[i];
+                    Color colour = info.meshInfo[0].colors32[info.characterInfo[link.linkTextfirstCharacterIndex].vertexIndex];
+                    Out.WriteLine("  link " + link.GetLinkID() + ": " + colour);
+                }
+            }
             if (text != null)
                 Out.WriteLine("  text: " + Escape(text.text));
             if (input != null)
@@ -188,8 +197,15 @@ namespace UnityEngine
 
         private static string PathOf(Transform t) => t.parent == null ? t.gameObject.name : PathOf(t.parent) + "/" + t.gameObject.name;
 
+        // NAME#N takes the N-th visible match in show's order; a plain NAME the first, or else a hidden one when allowed.
         private static GameObject Find(string name, bool visibleOnly)
         {
+            int hash = name.LastIndexOf('#'), n = 1;
+            bool numbered = hash > 0 && int.TryParse(name.Substring(hash + 1), NumberStyles.None, CultureInfo.InvariantCulture, out n) && n > 0;
+            if (numbered)
+                name = name.Substring(0, hash);
+            else
+                n = 1;
             GameObject hidden = null;
             foreach (GameObject go in Host.Ordered())
             {
@@ -197,11 +213,14 @@ namespace UnityEngine
                 if (path != name && !path.EndsWith("/" + name))
                     continue;
                 if (UIHost.IsVisible(go))
-                    return go;
-                if (hidden == null)
+                {
+                    if (--n == 0)
+                        return go;
+                }
+                else if (hidden == null)
                     hidden = go;
             }
-            return visibleOnly ? null : hidden;
+            return visibleOnly || numbered ? null : hidden;
         }
 
         // Takes NAME (a word, or "a quoted name") off the front of rest and finds it among the visible objects.
@@ -291,9 +310,9 @@ namespace UnityEngine
             if (es != null)
                 es.SetSelectedGameObject(input.gameObject);
             else
-                input.OnSelect(null);
+                Host.Invoke(() => input.OnSelect(null));
             Host.Invoke(() => input.text = text);
-            input.DeactivateInputField();
+            Host.Invoke(() => input.DeactivateInputField());
         }
 
         private static void Scroll(GameObject target, float delta)
