@@ -94,17 +94,21 @@ namespace UnityEngine.UI
                 return false;
             for (Transform t = go.transform; t != null; t = t.parent)
             {
-                if (Folded(t))
+                if (Hides(t))
                     return false;
-                foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
-                {
-                    if (group.enabled && group.alpha <= 0)
-                        return false;
-                }
             }
             return true;
         }
 
-        public static bool Folded(Transform t) => t.parent != null && t.parent.GetComponent<Extensions.AccordionElement>()?.Folds(t) == true;
+        // The object itself hides what is under it: an enabled CanvasGroup at alpha 0, or a folded accordion element's content.
+        public static bool Hides(Transform t)
+        {
+            foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
+            {
+                if (group.enabled && group.alpha <= 0)
+                    return true;
+            }
+            return t.parent != null && t.parent.GetComponent<Extensions.AccordionElement>()?.Folds(t) == true;
+        }
     }
 }

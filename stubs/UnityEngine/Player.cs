@@ -98,7 +98,7 @@ namespace UnityEngine
         private static void ShowTree(Transform t, string parentPath, bool inInput, ref string tooltip)
         {
             GameObject go = t.gameObject;
-            if (!go.activeSelf || go.GetComponents<CanvasGroup>().Any(g => g.enabled && g.alpha <= 0f) || UIHost.Folded(t))
+            if (!go.activeSelf || UIHost.Hides(t))
                 return;
             string path = parentPath.Length == 0 ? go.name : parentPath + "/" + go.name;
             TMP_InputField input = go.GetComponent<TMP_InputField>();
