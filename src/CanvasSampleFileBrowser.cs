@@ -43,9 +43,10 @@ public class CanvasSampleOpenFileImage : MonoBehaviour, IPointerDownHandler
 
     private IEnumerator OutputRoutine(string url)
     {
-        var loader = new WWW(url);
+        using var loader = new WWW(url);
         // Waits until the load finishes, so the texture is read only once it is complete.
         yield return loader;
+        Destroy(output.texture);
         output.texture = loader.texture;
     }
 }
@@ -81,7 +82,7 @@ public class CanvasSampleOpenFileText : MonoBehaviour, IPointerDownHandler
 
     private IEnumerator OutputRoutine(string url)
     {
-        var loader = new WWW(url);
+        using var loader = new WWW(url);
         yield return loader;
         output.text = loader.text;
     }
@@ -130,7 +131,7 @@ public class CanvasSampleOpenFileTextMultiple : MonoBehaviour, IPointerDownHandl
         string outputText = "";
         for (int i = 0; i < urlArr.Length; i++)
         {
-            var loader = new WWW(urlArr[i]);
+            using var loader = new WWW(urlArr[i]);
             yield return loader;
             outputText += loader.text;
         }

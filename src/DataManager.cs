@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 using System;
@@ -202,12 +203,13 @@ public class DataManager : Singleton<DataManager>
 
     public void LoadFile(string filePath)
     {
-        _currentFile = filePath;
         using (FileStream fs = File.Open(filePath, FileMode.Open))
         {   
             BinaryFormatter bf = new BinaryFormatter();
+            bf.Binder = new FileDataBinder();
             _data = (FileData)bf.Deserialize(fs);
         }
+        _currentFile = filePath;
         File.Delete(_tempfilePath);
         
         if (!_recentFiles.Contains(filePath))
@@ -1074,4 +1076,18 @@ public class DataManager : Singleton<DataManager>
         }
     }
     #endregion
+
+    // A plan file holds only these types, so opening a file creates no other objects.
+    private class FileDataBinder : SerializationBinder
+    {
+        private static readonly Type[] _types = { typeof(FileData), typeof(List<int>), typeof((string, int, float)) };
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Array.Find(_types, t => t.FullName == typeName);
+            if (type == null)
+                throw new SerializationException("Unexpected type in a plan file: " + typeName);
+            return type;
+        }
+    }
 }

@@ -249,9 +249,9 @@ public class DecisionTreeController : MonoBehaviour, IPointerDownHandler, IScrol
     {
         var current = DataManager.Instance.GetDTItemsRevealed(_dtIndex);
 
-        // Drops the last undo entry when every currently revealed index is already in it, so a
-        // reveal that adds nothing new leaves no empty undo step.
-        if (_undoList.Count > 0 && _undoList[_undoList.Count - 1].Intersect(current).Count() == current.Count())
+        // Drops the last undo entry when it holds the same indices as the current state, so a
+        // step that changes nothing leaves no empty undo step.
+        if (_undoList.Count > 0 && new HashSet<int>(_undoList[_undoList.Count - 1]).SetEquals(current))
         {
             _undoList.RemoveAt(_undoList.Count - 1);
             _undoButton.interactable = _undoList.Count > 0;
@@ -625,7 +625,7 @@ public class DecisionTreeController : MonoBehaviour, IPointerDownHandler, IScrol
 
         // A 15-unit margin, converted from canvas units to screen pixels through the current zoom
         // and the canvas scale factor.
-        int margin = (int) (15 * _contentPanel.localScale.y / UIManager.Instance.GetComponent<CanvasScaler>().scaleFactor);
+        int margin = (int) (15 * _contentPanel.localScale.y * UIManager.Instance.GetComponent<CanvasScaler>().scaleFactor);
         int startX = (int) minX - margin;
         int startY = (int) minY - margin;
         int width = (int) maxX - (int) minX + margin * 2;
@@ -664,6 +664,7 @@ public class DecisionTreeController : MonoBehaviour, IPointerDownHandler, IScrol
         tex.Apply();
         byte[] bytes = tex.EncodeToPNG();
         File.WriteAllBytes(filePath, bytes);
+        Destroy(tex);
 
         if (currentMode == FullScreenMode.ExclusiveFullScreen)
         {

@@ -120,10 +120,10 @@ public class DecisionTreeLine : DecisionTreeItem
 			{
 				points = new Vector2[4];
 				points[0] = start;
-				// A Bottom-to-Bottom line passes _minSeparation above the higher of the two
+				// A Bottom-to-Bottom line passes _minSeparation below the lower of the two
 				// endpoints in anchored space.
-				points[1] = new Vector2(start.x, Mathf.Max(start.y, end.y) + _minSeparation);
-				points[2] = new Vector2(end.x, Mathf.Max(start.y, end.y) + _minSeparation);
+				points[1] = new Vector2(start.x, Mathf.Min(start.y, end.y) - _minSeparation);
+				points[2] = new Vector2(end.x, Mathf.Min(start.y, end.y) - _minSeparation);
 				points[3] = end + offset;
 			}
 			else if (_fromPosition == LinePosition.Bottom && (_toPosition == LinePosition.Left || _toPosition == LinePosition.Right) || (_fromPosition == LinePosition.Top && _toPosition == LinePosition.Left || _fromPosition == LinePosition.Top && _toPosition == LinePosition.Right))
@@ -198,8 +198,8 @@ public class DecisionTreeLine : DecisionTreeItem
 			{
 				points = new Vector2[4];
 				points[0] = start;
-				points[1] = new Vector2(start.x, Mathf.Min(start.y, end.y) - _minSeparation);
-				points[2] = new Vector2(end.x, Mathf.Min(start.y, end.y) - _minSeparation);
+				points[1] = new Vector2(start.x, Mathf.Max(start.y, end.y) + _minSeparation);
+				points[2] = new Vector2(end.x, Mathf.Max(start.y, end.y) + _minSeparation);
 				points[3] = end + offset;
 			}
 			

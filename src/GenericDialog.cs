@@ -99,11 +99,8 @@ public class GenericDialog : MonoBehaviour
         Singleton<UIManager>.Instance.AddRaycaster(_graphicRaycaster);
         UIManager.MenuLocked = true;
 
-        // Stops an unfinished show animation so two never run at once.
-        if (_showCoroutine != null)
-        {
-            StopCoroutine(_showCoroutine);
-        }
+        // Stops an unfinished show or hide animation so two never run at once.
+        StopAllCoroutines();
 
         // A coroutine cannot start on an inactive object, so the dialog is activated first.
         if (!gameObject.activeSelf)
@@ -123,6 +120,7 @@ public class GenericDialog : MonoBehaviour
         if (_showCoroutine != null)
         {
             StopCoroutine(_showCoroutine);
+            _showCoroutine = null;
         }
 
         if (gameObject.activeSelf)
@@ -202,9 +200,9 @@ public class GenericDialog : MonoBehaviour
         // Clears earlier runtime listeners so a reused button does not run actions from past
         // dialogs. Listeners set in the Inspector are not removed by this.
         _button1.onClick.RemoveAllListeners();
-        _button1.onClick.AddListener(_actionForButton1);
-        // Added after the action, so the action runs before the dialog hides.
+        // Added before the action, so an action that shows a new message is not hidden with it.
         _button1.onClick.AddListener(() => { this.Hide(); });
+        _button1.onClick.AddListener(_actionForButton1);
 
         if (string.IsNullOrWhiteSpace(_textForButton2))
         {
@@ -215,8 +213,8 @@ public class GenericDialog : MonoBehaviour
             _button2.gameObject.SetActive(true);
             _button2Text.text = _textForButton2;
             _button2.onClick.RemoveAllListeners();
-            _button2.onClick.AddListener(_actionForButton2);
             _button2.onClick.AddListener(() => { this.Hide(); });
+            _button2.onClick.AddListener(_actionForButton2);
         }
 
         if (string.IsNullOrWhiteSpace(_textForButton3))
@@ -228,8 +226,8 @@ public class GenericDialog : MonoBehaviour
             _button3.gameObject.SetActive(true);
             _button3Text.text = _textForButton3;
             _button3.onClick.RemoveAllListeners();
-            _button3.onClick.AddListener(_actionForButton3);
             _button3.onClick.AddListener(() => { this.Hide(); });
+            _button3.onClick.AddListener(_actionForButton3);
         }
     }
 

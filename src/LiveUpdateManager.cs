@@ -19,7 +19,7 @@ public static class LiveUpdateManager
     {
         string Locale = "XX";
 
-        UnityWebRequest www = UnityWebRequest.Get("http://www.localisation-host.example/gdocs/getxmlparsed_locale_espt.php" +
+        using UnityWebRequest www = UnityWebRequest.Get("http://www.localisation-host.example/gdocs/getxmlparsed_locale_espt.php" +
             "?name=" + Name + Locale +
             "&localecolumn=" + LocaleColumn.ToString());
         www.SendWebRequest();
@@ -31,7 +31,7 @@ public static class LiveUpdateManager
             CSVData = CSVData.Replace("\n", "\r\n");
 
             int LocaleStart = CSVData.IndexOf("LANGUAGECODE_");
-            if (LocaleStart > 0)
+            if (LocaleStart >= 0)
             {
                 Locale = CSVData.Substring(LocaleStart + "LANGUAGECODE_".Length, 2);
                 Directory.CreateDirectory(Application.persistentDataPath + "/" + Dir);

@@ -104,7 +104,7 @@ public class Module1Controller : ModuleController
                 backButtonText = TextManager.GetText("MODULE1_QUESTION");
                 break;
             case "MODULE1_FORMULATEOBJECTIVES":
-                _nextButton.interactable = DataManager.Instance.AnyM1ObjectivesSelected();
+                _nextButton.interactable = DataManager.Instance.AnyM1ObjectivesTextSet();
                 nextButtonText = TextManager.GetText("MODULE1_REVIEW");
                 backButtonText = TextManager.GetText("MODULE1_SELECTOBJECTIVES");
                 break;

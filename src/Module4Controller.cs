@@ -116,9 +116,7 @@ public class Module4Controller : ModuleController
 				foreach (var item in Singleton<DataManager>.Instance.GetM4BudgetTable())
 					totalSpent += item.Item2 * item.Item3;
 				float difference = budget - totalSpent;
-				// A difference of exactly zero gets the negative colour here, while
-				// UpdateBudgetTotals uses the positive colour for zero.
-				string differenceColor = ColorUtility.ToHtmlStringRGB(difference > 0 ? _budgetPositiveColor : _budgetNegativeColor);
+				string differenceColor = ColorUtility.ToHtmlStringRGB(difference >= 0 ? _budgetPositiveColor : _budgetNegativeColor);
 
 
 				_reviewText.text = TextManager.GetText("MODULE4_REVIEW_TEXT", highlighter: _reviewText.GetComponent<CustomHighlight>()?.Style)
@@ -415,14 +413,14 @@ public class Module4Controller : ModuleController
 
 		i = _budgetNewRowMenuPanel.childCount - 1;
 		// Populate the buttons
-		for (int j = 1; j <= i; j++)
+		for (int j = i; j >= 1; j--)
 		{
 			if (j <= lines.Count)
 			{
 				_budgetNewRowMenuPanel.GetChild(j).GetComponentInChildren<TextMeshProUGUI>(true).text = lines[j - 1];
 			}
-			// Delete empty remaining buttons
-			else
+			// Delete empty remaining buttons, but keep the first: new buttons are copied from it
+			else if (j > 1)
 				DestroyImmediate(_budgetNewRowMenuPanel.GetChild(j).gameObject);
 		}
 	}

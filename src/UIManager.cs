@@ -261,7 +261,7 @@ public class UIManager : Singleton<UIManager>, IPointerClickHandler
         float LinkTop = float.NegativeInfinity;
         float LinkBottom = float.PositiveInfinity;
 
-        TMP_CharacterInfo CharInfo = tmp.textInfo.characterInfo[linkInfo.linkTextfirstCharacterIndex + (linkInfo.linkTextLength + 1) / 2];
+        TMP_CharacterInfo CharInfo = tmp.textInfo.characterInfo[linkInfo.linkTextfirstCharacterIndex + linkInfo.linkTextLength / 2];
 
         LinkTop = Mathf.Max(LinkTop, CharInfo.ascender);
         LinkBottom = Mathf.Min(LinkBottom, CharInfo.descender);

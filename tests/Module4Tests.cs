@@ -38,6 +38,9 @@ public class Module4Tests
             Assert.Contains("MODULE4_REVIEW/Review: <style=\"Highlight\">Budget</style> €100.00\\n<style=\"Highlight\">Total cost</style> €300.00"
                 + "\\n<style=\"Highlight\">Difference</style> <color=#FF0000>(€200.00)</color>", shown);
             Assert.Contains("[save dialog] Title: Report", s.Run("click Module4/Next", ""));
+            // Showing keys finds no line texts, so the menu shrinks to its first button and grows back.
+            shown = s.Run(Plan.Page("MODULE4_BUDGET"), "key ctrl+shift+l", "key ctrl+shift+l", "key ctrl+shift+l", "click AddLine", "show");
+            Assert.Contains("LineMenu/Item(Clone)/Label: Other", shown);
         }
     }
 

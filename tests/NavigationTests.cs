@@ -6,7 +6,7 @@ public class NavigationTests
     private static void CompleteModule1(Session s)
     {
         s.Run("click Onboarding/Go", "click Module1/Next", "click Module1/Next", "type QuestionInput Q?", "click Module1/Next", "click Objective3",
-            "click Module1/Next", "click Module1/Next", "click Module1/Next");
+            "click Module1/Next", "type ObjectivesInput O.", "click Module1/Next", "click Module1/Next");
     }
 
     [Fact]

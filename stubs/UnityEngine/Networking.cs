@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         private readonly string _url;
         private volatile bool _isDone;
@@ -24,6 +24,10 @@ namespace UnityEngine.Networking
         public string error { get; private set; }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri);
+
+        public void Dispose()
+        {
+        }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
