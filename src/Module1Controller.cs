@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using System;
 
 /// <summary>
 /// Controller for the first module: question, objective selection, objective description and review
@@ -77,9 +76,7 @@ public class Module1Controller : ModuleController
                         {
                             _reviewText.text = text.Substring(0, index).Trim();
                             text = text.Substring(index + "#BREAK#".Length);
-                            // An empty separator array trims only leading whitespace after the
-                            // marker.
-                            _reviewText2.text = text.TrimStart(Array.Empty<char>());
+                            _reviewText2.text = text.TrimStart();
                         }
                     }
                     else
@@ -91,7 +88,7 @@ public class Module1Controller : ModuleController
 
     protected override void GetNextBackButtons(ref string nextButtonText, ref string backButtonText)
     {
-        int progress = DataManager.Instance.GetModuleProgress(1);
+        int progress = DataManager.Instance.GetModuleProgress(MODULE);
         switch (CurrentPage)
         {
             case "MODULE1_QUESTION":
