@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -185,7 +184,7 @@ public class Module2Controller : ModuleController
     {
         // The localized value is a comma-separated list of objective numbers; entries that do not
         // parse, including an empty value, are skipped, so such an indicator is never recommended.
-        foreach (string objectiveText in new List<string>(TextManager.GetText($"MODULE2_INDICATORS_{group}_{indicator}_OBJECTIVES").Split(',')))
+        foreach (string objectiveText in TextManager.GetText($"MODULE2_INDICATORS_{group}_{indicator}_OBJECTIVES").Split(','))
             if (int.TryParse(objectiveText, out int objective) && DataManager.Instance.GetM1Objective(objective))
                 return true;
         return false;
@@ -197,7 +196,6 @@ public class Module2Controller : ModuleController
         {
             _showAllText.text = TextManager.GetText("MODULE2_INDICATORS_SHOWALL_ON", highlighter: _showAllText.GetComponent<CustomHighlight>()?.Style);
 
-            int k = 0;
             for (int i = 0; i < DataManager.INDICATORS_COUNT.Length; i++)
             {
                 for (int j = 0; j < DataManager.INDICATORS_COUNT[i]; j++)
@@ -211,8 +209,6 @@ public class Module2Controller : ModuleController
                         return;
                     }
                 }
-                // k tracks the flat offset but is not read in this loop.
-                k += DataManager.INDICATORS_COUNT[i];
             }
         }
         else

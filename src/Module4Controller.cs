@@ -131,7 +131,6 @@ public class Module4Controller : ModuleController
 	//----------------------------------------
 	protected override void GetNextBackButtons(ref string nextButtonText, ref string backButtonText)
 	{
-		int maxProgress = Singleton<DataManager>.Instance.GetModuleProgress(MODULE);
 		switch (CurrentPage)
 		{
 			case "MODULE4_OBJECTIVES":
