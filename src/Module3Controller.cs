@@ -236,16 +236,16 @@ public class Module3Controller : ModuleController {
                     bool extraColumnEnabled = samplingDesignTable.GetLength(1) > 4;
                     // Adds rows by copying the row template until the table can be filled.
                     if (_reviewTablePanel.childCount < samplingDesignTable.GetLength(0)) {
-                        for (int i2 = _reviewTablePanel.childCount; i2 < samplingDesignTable.GetLength(0); i2++) {
+                        for (int i = _reviewTablePanel.childCount; i < samplingDesignTable.GetLength(0); i++) {
                             GameObject.Instantiate(_reviewTableRow1, _reviewTablePanel).transform.SetAsLastSibling();
                         }
                     }
-                    for (int i2 = 0; i2 < _reviewTablePanel.childCount; i2++) {
-                        Transform child = _reviewTablePanel.GetChild(i2);
+                    for (int i = 0; i < _reviewTablePanel.childCount; i++) {
+                        Transform child = _reviewTablePanel.GetChild(i);
                         // Only children named "Row…" are filled or removed. Other children of the
                         // panel are left alone.
                         if (child.gameObject.name.StartsWith("Row")) {
-                            if (i2 < samplingDesignTable.GetLength(0)) {
+                            if (i < samplingDesignTable.GetLength(0)) {
                                 // The last child of each row is not an input field, so it is
                                 // skipped.
                                 for (int j = 0; j < child.childCount - 1; j++) {
@@ -253,11 +253,11 @@ public class Module3Controller : ModuleController {
                                     // The first 4 columns are always filled. The fifth is shown
                                     // and filled only when the stored table has it.
                                     if (j < 4) {
-                                        tab.text = samplingDesignTable[i2, j];
+                                        tab.text = samplingDesignTable[i, j];
                                     } else {
                                         tab.gameObject.SetActive(extraColumnEnabled);
                                         if (extraColumnEnabled) {
-                                            tab.text = samplingDesignTable[i2, j];
+                                            tab.text = samplingDesignTable[i, j];
                                         }
                                     }
                                 }
@@ -306,9 +306,7 @@ public class Module3Controller : ModuleController {
                         if (!anyMethodSelected && _methodsToggles[m].isOn) anyMethodSelected = true;
                         _methodsSelectPanels[m].GetComponent<Image>().color = _panelsHighlightColor;
                     }
-                    // Non-short-circuit OR. Both operands are plain bools, so the result is the
-                    // same as with ||.
-                    if (match | anyMethodSelected) {
+                    if (match || anyMethodSelected) {
                         _methodsSelectPanels[m].gameObject.SetActive(true);
                     } else {
                         _methodsSelectPanels[m].gameObject.SetActive(false);
@@ -428,21 +426,21 @@ public class Module3Controller : ModuleController {
                 } else {
                     siteTypeText = TextManager.ReplaceCustomTags("<link=\"MODULE3_DESIGN_SITETYPE\">" + TextManager.GetText("MODULE3_DESIGN_SITETYPE") + "</link>");
                 }
-                string methodsAndTechniquesText = "";
+                string samplingDesignMethodsText = "";
                 int listedMethods = 0;
                 if (Singleton<DataManager>.Instance.AnyM3MethodSelected()) { // Methods
                     for (int m = 1; m <= DataManager.METHODS_COUNT; m++) {
                         if (Singleton<DataManager>.Instance.GetM3Method(m)) {
-                            methodsAndTechniquesText += (listedMethods++ > 0 ? ", " : "") + TextManager.GetText("MODULE3_METHODS_" + m + "_TITLE");
+                            samplingDesignMethodsText += (listedMethods++ > 0 ? ", " : "") + TextManager.GetText("MODULE3_METHODS_" + m + "_TITLE");
                         }
                     }
                 } else {
-                    methodsAndTechniquesText = TextManager.ReplaceCustomTags("<link=\"MODULE3_METHODS_SELECT\">" + TextManager.GetText("MODULE3_METHODS_SELECT") + "</link>");
+                    samplingDesignMethodsText = TextManager.ReplaceCustomTags("<link=\"MODULE3_METHODS_SELECT\">" + TextManager.GetText("MODULE3_METHODS_SELECT") + "</link>");
                 }
                 _samplingDesignText.text = TextManager.GetText("MODULE3_DESIGN_SAMPLINGDESIGN_TEXT", true, _samplingDesignText.GetComponent<CustomHighlight>()?.Style, true)
                                          .Replace("#QUESTION#", Singleton<DataManager>.Instance.GetM1Question())
                                          .Replace("#SITETYPE#", siteTypeText)
-                                         .Replace("#METHODS#", methodsAndTechniquesText);
+                                         .Replace("#METHODS#", samplingDesignMethodsText);
                 // Starts a new row list, because the rows are reread from the panel below.
                 _samplingDesignTable = new List<List<TMP_InputField>>();
                 string[,] table = Singleton<DataManager>.Instance.GetM3SamplingDesign();
