@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using SFB;
@@ -280,10 +279,10 @@ public class DecisionTreeController : MonoBehaviour, IPointerDownHandler, IScrol
 
         int count = 0;
         var showItems = new List<int>();
-        float contentlessItemMinX = float.MaxValue;
-        float contentlessItemMaxX = float.MinValue;
-        float contentlessItemMinY = float.MaxValue;
-        float contentlessItemMaxY = float.MinValue;
+        float itemsMinX = float.MaxValue;
+        float itemsMaxX = float.MinValue;
+        float itemsMinY = float.MaxValue;
+        float itemsMaxY = float.MinValue;
 
         foreach (var item in items)
         {
@@ -302,56 +301,55 @@ public class DecisionTreeController : MonoBehaviour, IPointerDownHandler, IScrol
                 // frame edge.
                 var itemSize = (item.transform as RectTransform).rect.size + new Vector2(40, 40);
 
-                if (itemPosition.x - itemSize.x / 2 < contentlessItemMinX)
+                if (itemPosition.x - itemSize.x / 2 < itemsMinX)
                 {
-                    contentlessItemMinX = itemPosition.x - itemSize.x / 2;
+                    itemsMinX = itemPosition.x - itemSize.x / 2;
                 }
 
-                if (itemPosition.x + itemSize.x / 2 > contentlessItemMaxX)
+                if (itemPosition.x + itemSize.x / 2 > itemsMaxX)
                 {
-                    contentlessItemMaxX = itemPosition.x + itemSize.x / 2;
+                    itemsMaxX = itemPosition.x + itemSize.x / 2;
                 }
 
-                if (itemPosition.y - itemSize.y / 2 < contentlessItemMinY)
+                if (itemPosition.y - itemSize.y / 2 < itemsMinY)
                 {
-                    contentlessItemMinY = itemPosition.y - itemSize.y / 2;
+                    itemsMinY = itemPosition.y - itemSize.y / 2;
                 }
 
-                if (itemPosition.y + itemSize.y / 2 > contentlessItemMaxY)
+                if (itemPosition.y + itemSize.y / 2 > itemsMaxY)
                 {
-                    contentlessItemMaxY = itemPosition.y + itemSize.y / 2;
+                    itemsMaxY = itemPosition.y + itemSize.y / 2;
                 }
             }
         }
 
         DataManager.Instance.SetDTItemsRevealed(_dtIndex, showItems.ToArray(), true);
 
-        // 対象フレーム内のアイテムの表示が現在の全体の表示越えの場合、全体像の外側にはみ出さないように対象フレームを収める
         var frame          = new Vector2(UIManager.Instance.ContentWidth, UIManager.Instance.ContentHeight - 85);
         // Never zooms in past the current scale. It only shrinks enough to fit the newly revealed
         // items into the frame.
-        var currentDTScale = Mathf.Min(_contentPanel.localScale.y, Mathf.Min(frame.y / (contentlessItemMaxY - contentlessItemMinY), frame.x / (contentlessItemMaxX - contentlessItemMinX)));
+        var currentDTScale = Mathf.Min(_contentPanel.localScale.y, Mathf.Min(frame.y / (itemsMaxY - itemsMinY), frame.x / (itemsMaxX - itemsMinX)));
 
         // These bounds only grow between restarts, so the overall extent covers everything
         // revealed so far.
-        if (contentlessItemMinX < _minX)
+        if (itemsMinX < _minX)
         {
-           _minX = contentlessItemMinX;
+           _minX = itemsMinX;
         }
 
-        if (contentlessItemMaxX > _maxX)
+        if (itemsMaxX > _maxX)
         {
-            _maxX = contentlessItemMaxX;
+            _maxX = itemsMaxX;
         }
 
-        if (contentlessItemMinY < _minY)
+        if (itemsMinY < _minY)
         {
-            _minY = contentlessItemMinY;
+            _minY = itemsMinY;
         }
 
-        if (contentlessItemMaxY > _maxY)
+        if (itemsMaxY > _maxY)
         {
-            _maxY = contentlessItemMaxY;
+            _maxY = itemsMaxY;
         }
 
         var allItemsSize = new Vector2(_maxX - _minX, _maxY - _minY);
@@ -364,7 +362,7 @@ public class DecisionTreeController : MonoBehaviour, IPointerDownHandler, IScrol
         var dtPosition = new Vector2((_minX + _maxX) / -2, (_minY + _maxY) / -2);
         // The content is panned so the new items' centre is in view, scaled because the offset
         // applies after the zoom.
-        var contentPosition = (new Vector2((contentlessItemMinX + contentlessItemMaxX) / -2, (contentlessItemMinY + contentlessItemMaxY) / -2) - dtPosition) * currentDTScale;
+        var contentPosition = (new Vector2((itemsMinX + itemsMaxX) / -2, (itemsMinY + itemsMaxY) / -2) - dtPosition) * currentDTScale;
 
         if (_tweenCoroutine != null)
         {
