@@ -6,8 +6,6 @@ using System.IO;
 using System;
 using SFB;
 using System.IO.Compression;
-using System;
-using System.Runtime.CompilerServices;
 
 public class DataManager : Singleton<DataManager>
 {

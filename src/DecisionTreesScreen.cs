@@ -72,24 +72,24 @@ public class DecisionTreesScreen : MonoBehaviour
             {
                 _pageButtons[i].interactable = true;
 
-                TMPro.TextMeshProUGUI _text = _pageButtons[i].GetComponentInChildren<TMPro.TextMeshProUGUI>(true);
+                TMPro.TextMeshProUGUI text = _pageButtons[i].GetComponentInChildren<TMPro.TextMeshProUGUI>(true);
 
                 if (_pageButtons[i].interactable )
                 {
-                    _text.color = new Color(_text.color.r, _text.color.g, _text.color.b, 1f);
+                    text.color = new Color(text.color.r, text.color.g, text.color.b, 1f);
 
                     if (_currentPage == i)
                     {
-                        _text.fontStyle = TMPro.FontStyles.Bold | TMPro.FontStyles.Underline;
+                        text.fontStyle = TMPro.FontStyles.Bold | TMPro.FontStyles.Underline;
                     }
                     else
                     {
-                        _text.fontStyle = TMPro.FontStyles.Bold;
+                        text.fontStyle = TMPro.FontStyles.Bold;
                     }
                 }
                 else{
-                    _text.color = new Color(_text.color.r, _text.color.g, _text.color.b, 0.5f);
-                    _text.fontStyle = TMPro.FontStyles.Bold | TMPro.FontStyles.Italic;
+                    text.color = new Color(text.color.r, text.color.g, text.color.b, 0.5f);
+                    text.fontStyle = TMPro.FontStyles.Bold | TMPro.FontStyles.Italic;
                 }
             }
         }

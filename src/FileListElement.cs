@@ -19,17 +19,17 @@ public class FileListElement : MonoBehaviour
         set
         {
             _filePath = value;
-            var _fileInfo = new FileInfo(_filePath);
-            _nameText.text = _fileInfo.Name;
+            var fileInfo = new FileInfo(_filePath);
+            _nameText.text = fileInfo.Name;
             if (_pathText != null && _pathText.gameObject.activeSelf)
             {
-                _pathText.text = _fileInfo.DirectoryName;
+                _pathText.text = fileInfo.DirectoryName;
                 // Slashes are escaped, so they stay '/' whatever the culture's date separator.
-                _dateText.text = _fileInfo.LastAccessTime.ToString("dd\\/MM\\/yyyy HH:mm");
+                _dateText.text = fileInfo.LastAccessTime.ToString("dd\\/MM\\/yyyy HH:mm");
             }
             else
             {
-                _dateText.text = _fileInfo.LastWriteTime.ToString("dd\\/MM\\/yyyy HH:mm");
+                _dateText.text = fileInfo.LastWriteTime.ToString("dd\\/MM\\/yyyy HH:mm");
             }
         }
     }

@@ -45,7 +45,6 @@ public class Onboarding : MonoBehaviour {
         }
         if (_videoPlayer.isPlaying) {
             Singleton<UIManager>.Instance.IncreaseFrameRate();
-            _playPauseButtonImage.sprite = _pauseSprite;
             if (_playPauseButtonImage.sprite != _pauseSprite) {
                 _playPauseButtonImage.sprite = _pauseSprite;
             }
